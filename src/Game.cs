@@ -1239,10 +1239,13 @@ public class Game : MonoBehaviour {
 		mapScrollView.GetComponent<Mask>().showMaskGraphic = true;
 		
 		int starCount = 0;
+		Button button;
+		Text label;
+		RectTransform rt;
 		
 		for (int i = 0; i < 27; i ++) {
 			GameObject eggObject 			= new GameObject("eggButton:" + i);
-			Button button 					= eggObject.AddComponent<Button>();
+			button 					= eggObject.AddComponent<Button>();
 			image 							= eggObject.AddComponent<Image>();
 			int eggID						= (this.themeID-1) * 27 + i + 1;
 			if (eggID < this.stageID) {
@@ -1303,13 +1306,13 @@ public class Game : MonoBehaviour {
 			starCount += eggStar;
 			
 			GameObject eggLabel				= new GameObject("eggLabel:" + i);
-			Text label 						= eggLabel.AddComponent<Text>();
+			label 						= eggLabel.AddComponent<Text>();
 			label.text 						= "" + eggID;
 			label.fontSize 					= 25;
 			label.font 						= Resources.Load<Font>(NUMBER_FONT);
 			label.alignment 				= TextAnchor.MiddleCenter;
 			label.color						= Color.black;
-			RectTransform rt				= label.GetComponent<RectTransform>();
+			rt 				= label.GetComponent<RectTransform>();
 			rt.offsetMax					= new Vector2(50, 20);
 			rt.offsetMin					= new Vector2(-50, -20);
 			eggLabel.transform.localPosition = new Vector3(-8.0f, 4, 0);
@@ -1317,19 +1320,19 @@ public class Game : MonoBehaviour {
 		}
 		
 		GameObject starLabel			= new GameObject("starLabel");
-		Text label 						= starLabel.AddComponent<Text>();
+		label 						= starLabel.AddComponent<Text>();
 		label.text 						= "" + starCount;
 		label.fontSize 					= 25;
 		label.font 						= Resources.Load<Font>(NUMBER_FONT);
 		label.alignment 				= TextAnchor.MiddleCenter;
-		RectTransform rt				= label.GetComponent<RectTransform>();
+		rt 				= label.GetComponent<RectTransform>();
 		rt.offsetMax					= new Vector2(50, 20);
 		rt.offsetMin					= new Vector2(-50, -20);
 		starLabel.transform.localPosition = new Vector3(50, 1121, 0);
 		starLabel.transform.SetParent(mapObject.transform, false);
 		
 		GameObject backButton		 	= new GameObject("backButton");
-		Button button 					= backButton.AddComponent<Button>();
+		button 					= backButton.AddComponent<Button>();
 		image 							= backButton.AddComponent<Image>();
 		image.sprite 					= Resources.Load<Sprite> ("Images/Map/bt_back");
 		image.SetNativeSize();
