@@ -47,6 +47,35 @@ public sealed class Run : IDisposable {
 
 	public static string Line(string picture, string name) => picture.Split('\n').FirstOrDefault(line => line.StartsWith(name + " ("));
 
+	// The wheel's bubble at column i, row j; the cage's is at 0, 0.
+	public static Bubble Cell(int i, int j) => Find<Bubble>("Bubble:" + i + ":" + j);
+
+	// Stops the wheel at angle 0, so that a shot straight up meets the bubbles below the cage.
+	public static void StopWheel() {
+		Wheel wheel = Find<Wheel>("wheelPanel");
+		wheel.angle = 0;
+		wheel.angularVelocity = 0;
+	}
+
+	// Recolours the wheel's bubbles, the cage's cell aside.
+	public static void Paint(Func<int, int, int> colour) {
+		for (int i = -10; i <= 10; i++) {
+			for (int j = -10; j <= 10; j++) {
+				if ((i != 0 || j != 0) && Cell(i, j).color > 0) {
+					Cell(i, j).color = colour(i, j);
+				}
+			}
+		}
+	}
+
+	public static int CageColour => Find<Bubble>("cageObject").color;
+
+	// Shoots the next ready bubble, in that colour, straight up and lets it land.
+	public string ShootUp(int colour) {
+		Find<Bubble>("BubbleReady:0").color = colour;
+		return Do("press 375 667", "release", "wait 0.4");
+	}
+
 	public static T Find<T>(string name) where T : Component => GameObject.Find(name).GetComponent<T>();
 
 	public void Dispose() {
