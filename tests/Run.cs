@@ -76,6 +76,24 @@ public sealed class Run : IDisposable {
 		return Do("press 375 667", "release", "wait 0.4");
 	}
 
+	// Clears the stage: every bubble in the cage's colour but those kept, and a shot of that colour; gives what the run printed.
+	public string Clear(Func<int, int, bool> kept) {
+		StopWheel();
+		int cage = CageColour;
+		Paint((i, j) => kept(i, j) ? cage % 3 + 1 : cage);
+		return ShootUp(cage) + Do("wait 2.5");
+	}
+
+	// Fails the stage: a row of extra bubbles and a shot that bursts nothing.
+	public string Fail() {
+		StopWheel();
+		Paint((i, j) => 1);
+		for (int i = -10; i <= 10; i++) {
+			Cell(i, 10).color = 1;
+		}
+		return ShootUp(2);
+	}
+
 	public static T Find<T>(string name) where T : Component => GameObject.Find(name).GetComponent<T>();
 
 	public void Dispose() {
