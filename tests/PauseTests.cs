@@ -28,7 +28,9 @@ public class PauseTests {
 
 			string printed = run.Do("click pauseButton", "click exitButton");
 			Assert.Contains("[audio] play Sounds/mainBGMSound (loop)", printed);
-			Assert.NotNull(Run.Line(run.Show(), "eggButton:0"));
+			picture = run.Show();
+			Assert.NotNull(Run.Line(picture, "eggButton:0"));
+			Assert.Null(Run.Line(picture, "stageLabel"));
 		}
 	}
 }
