@@ -38,7 +38,7 @@ namespace UnityEngine {
 			return ViewportToWorldPoint(new Vector3(p.x / Screen.width, p.y / Screen.height, p.z));
 		}
 
-		public Vector3 WorldToScreenPoint(Vector3 p) {
+		internal Vector3 WorldToScreenPoint(Vector3 p) {
 			Vector3 d = p - transform.position;
 			return new Vector3((d.x / (2 * orthographicSize * aspect) + 0.5f) * Screen.width, (d.y / (2 * orthographicSize) + 0.5f) * Screen.height, d.z);
 		}
@@ -113,7 +113,7 @@ namespace UnityEngine {
 			Console.WriteLine("[log] " + message);
 		}
 
-		public static void LogException(Exception exception) {
+		internal static void LogException(Exception exception) {
 			Console.WriteLine("[exception] " + exception);
 		}
 	}
@@ -179,11 +179,10 @@ namespace UnityEngine {
 	}
 
 	public class Sprite : Object {
-		public Texture2D texture { get; private set; }
 		public Rect rect { get; private set; }
 
 		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) {
-			return new Sprite { texture = texture, rect = rect };
+			return new Sprite { rect = rect };
 		}
 	}
 

@@ -119,7 +119,6 @@ namespace UnityEngine {
 	}
 
 	public class Behaviour : Component {
-		public bool enabled = true;
 	}
 
 	public class MonoBehaviour : Behaviour {
@@ -159,12 +158,12 @@ namespace UnityEngine {
 			set { localPosition = parent == null ? value : parent.InverseTransformPoint(value); }
 		}
 
-		public Vector3 TransformPoint(Vector3 point) {
+		internal Vector3 TransformPoint(Vector3 point) {
 			Vector3 local = localPosition + localRotation * Vector3.Scale(localScale, point);
 			return parent == null ? local : parent.TransformPoint(local);
 		}
 
-		public Vector3 InverseTransformPoint(Vector3 point) {
+		internal Vector3 InverseTransformPoint(Vector3 point) {
 			Vector3 local = (parent == null ? point : parent.InverseTransformPoint(point)) - localPosition;
 			local = Quaternion.Inverse(localRotation) * local;
 			return new Vector3(local.x / localScale.x, local.y / localScale.y, local.z / localScale.z);

@@ -12,7 +12,6 @@ namespace UnityEngine {
 			this.y = y;
 		}
 
-		public static Vector2 operator +(Vector2 a, Vector2 b) => new Vector2(a.x + b.x, a.y + b.y);
 		public static Vector2 operator -(Vector2 a, Vector2 b) => new Vector2(a.x - b.x, a.y - b.y);
 
 		public static implicit operator Vector2(Vector3 v) => new Vector2(v.x, v.y);
@@ -40,7 +39,7 @@ namespace UnityEngine {
 
 		public static float Distance(Vector3 a, Vector3 b) => (a - b).magnitude;
 
-		public static Vector3 Scale(Vector3 a, Vector3 b) => new Vector3(a.x * b.x, a.y * b.y, a.z * b.z);
+		internal static Vector3 Scale(Vector3 a, Vector3 b) => new Vector3(a.x * b.x, a.y * b.y, a.z * b.z);
 
 		public static Vector3 operator +(Vector3 a, Vector3 b) => new Vector3(a.x + b.x, a.y + b.y, a.z + b.z);
 		public static Vector3 operator -(Vector3 a, Vector3 b) => new Vector3(a.x - b.x, a.y - b.y, a.z - b.z);
@@ -74,7 +73,7 @@ namespace UnityEngine {
 			return new Quaternion(ax * s, ay * s, az * s, (float) Math.Cos(half));
 		}
 
-		public static Quaternion Inverse(Quaternion q) => new Quaternion(-q.x, -q.y, -q.z, q.w);
+		internal static Quaternion Inverse(Quaternion q) => new Quaternion(-q.x, -q.y, -q.z, q.w);
 
 		public static Quaternion operator *(Quaternion a, Quaternion b) => new Quaternion(
 			a.w * b.x + a.x * b.w + a.y * b.z - a.z * b.y,
@@ -140,7 +139,6 @@ namespace UnityEngine {
 		public static float Cos(float f) => (float) Math.Cos(f);
 		public static float Atan2(float y, float x) => (float) Math.Atan2(y, x);
 		public static float Min(float a, float b) => Math.Min(a, b);
-		public static float Max(float a, float b) => Math.Max(a, b);
 		public static int Min(int a, int b) => Math.Min(a, b);
 		public static int Max(int a, int b) => Math.Max(a, b);
 		// Halves round to the even number, as Unity's do.
