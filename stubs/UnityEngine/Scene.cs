@@ -24,13 +24,11 @@ namespace UnityEngine {
 			Host.pendingDestroys.Add(obj);
 		}
 
+		// The game destroys only whole objects, with their children.
 		public static void DestroyImmediate(Object obj) {
 			if (obj is GameObject go) {
 				go.transform.Detach();
 				go.Remove();
-			} else if (obj is Component c && !(c is Transform)) {
-				c.gameObject.components.Remove(c);
-				c.destroyed = true;
 			}
 		}
 	}
