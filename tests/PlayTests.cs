@@ -106,11 +106,8 @@ public class PlayTests {
 	public void BubbleIsLostAfterFiveBouncesOffTheWalls() {
 		using (Run run = new Run()) {
 			run.Do("click startButton", "click eggButton:0");
-			for (int i = -10; i <= 10; i++) {
-				for (int j = -10; j <= 10; j++) {
-					Run.Cell(i, j).color = 0;
-				}
-			}
+			Run.Paint((i, j) => 0);
+			Run.Cell(0, 0).color = 0;
 			string printed = run.Do("press 475 667", "release", "wait 1.5");
 			Assert.Contains("[audio] Sounds/bubbleWallSound", printed);
 			Assert.NotNull(Run.Line(run.Show(), "BubbleReady:4"));
