@@ -297,7 +297,7 @@ public class Game : MonoBehaviour {
 			resultView.SetActive(true);
 			GameObject.Find("resultBg").GetComponent<Image>().sprite			= Resources.Load<Sprite> ("Images/Game/play_end_pop_bg1");
 			GameObject.Find("resultStageLabel").GetComponent<Text>().text		= "" + currentStageID;
-			resultView.transform.FindChild("resultNextButton").gameObject.SetActive(true);
+			resultView.transform.FindChild("resultNextButton").gameObject.SetActive(this.currentStageID < 216);
 			GameObject.Find("resultClearedValueLabel").GetComponent<Text>().text = GameObject.Find("clearedLabel").GetComponent<Text>().text;
 			GameObject.Find("resultBubblesValueLabel").GetComponent<Text>().text = GameObject.Find("bubblesLabel").GetComponent<Text>().text;
 			GameObject.Find("resultTimeValueLabel").GetComponent<Text>().text	= GameObject.Find("timeLabel").GetComponent<Text>().text;
@@ -1071,6 +1071,10 @@ public class Game : MonoBehaviour {
 		if (cageObject != null) {
 			DestroyImmediate(cageObject);
 		}
+		GameObject oldCageBackImage = GameObject.Find("cageBackImage");
+		if (oldCageBackImage != null) {
+			DestroyImmediate(oldCageBackImage);
+		}
 		
 		this.themeID = (this.currentStageID-1) / 27 + 1;
 		SecurityPlayerPrefs.SetInt("currentStageID", currentStageID);
@@ -1380,6 +1384,9 @@ public class Game : MonoBehaviour {
 		this.cloudList.Clear();
 		mapView.SetActive(true);
 		Vector3 mapPosition = GameObject.Find("Map").transform.localPosition;
+		Sprite mapSprite = GameObject.Find("Map").GetComponent<Image>().sprite;
+		Destroy(mapSprite.texture);
+		Destroy(mapSprite);
 		DestroyImmediate(GameObject.Find("MapScrollView"));
 		this.initMapView();
 		GameObject.Find("Map").transform.localPosition = mapPosition;
@@ -1698,6 +1705,9 @@ public class Game : MonoBehaviour {
 	private IEnumerator wwwBannerImage(string imageUrl) {
 		WWW www = new WWW(imageUrl);
         yield return www;
+		if (www.error != null) {
+			yield break;
+		}
         
 		Texture2D	texture = www.texture;
         
@@ -2369,7 +2379,7 @@ public class Game : MonoBehaviour {
 			}
 		}
 		
-		for (int i = 0; i < aniList.Count; i ++) {
+		for (int i = aniList.Count - 1; i >= 0; i --) {
 			GameObject aniObject	= (GameObject) aniList[i];
 			
 			Bubble bubble = aniObject.GetComponent<Bubble>();

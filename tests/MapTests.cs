@@ -1,5 +1,6 @@
 using System.Linq;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 public class MapTests {
@@ -21,7 +22,10 @@ public class MapTests {
 			Assert.NotNull(Run.Line(picture, "nextButton"));
 			Assert.Null(Run.Line(picture, "prevButton"));
 
+			Sprite map = Run.Find<Image>("Map").sprite;
+			Texture2D mapTexture = map.texture;
 			run.Do("click nextButton");
+			Assert.True(map == null && mapTexture == null);
 			picture = run.Show();
 			Assert.EndsWith("\"28\"", Run.Line(picture, "eggLabel:0"));
 			Assert.NotNull(Run.Line(picture, "prevButton"));

@@ -60,13 +60,19 @@ public class ResultTests {
 	}
 
 	[Fact]
-	public void ClearingTheLastStageOfAThemeUnlocksItsAchievement() {
+	public void ClearingTheLastStageOfAThemeUnlocksItsAchievementAndTheLastStageHasNoNext() {
 		using (Run run = new Run(Run.Saved(("stageID", 27)))) {
 			run.Do("click startButton", "click eggButton:26");
 			Assert.Contains("[play games] achievement ACHIEVEMENT_ID_1 at 100%", run.Clear((i, j) => false));
 			run.Do("click resultBackButton", "click nextButton", "click eggButton:0", "click pauseButton", "click exitButton", "click backButton");
 			Assert.Contains("[play games] achievements: ACHIEVEMENT_ID_1 100%", run.Do("click achievementButton"));
 			Assert.Contains("[play games] leaderboard LEADERBOARD_STAGE_ID: 27", run.Do("click leaderBoardButton"));
+		}
+		using (Run run = new Run(Run.Saved(("stageID", 216)))) {
+			run.Do("click startButton", "click eggButton:26");
+			Assert.Contains("[play games] achievement ACHIEVEMENT_ID_8 at 100%", run.Clear((i, j) => false));
+			Assert.Null(Run.Line(run.Show(), "resultNextButton"));
+			Assert.Equal(217, SecurityPlayerPrefs.GetInt("stageID", 0));
 		}
 	}
 

@@ -24,11 +24,13 @@ namespace UnityEngine {
 			Host.pendingDestroys.Add(obj);
 		}
 
-		// The game destroys only whole objects, with their children.
+		// A game object goes with its children; an asset, such as a sprite or a texture, is freed.
 		public static void DestroyImmediate(Object obj) {
 			if (obj is GameObject go) {
 				go.transform.Detach();
 				go.Remove();
+			} else if (!(obj is null)) {
+				obj.destroyed = true;
 			}
 		}
 	}
