@@ -1384,7 +1384,7 @@ public class Game : MonoBehaviour {
 		this.cloudList.Clear();
 		mapView.SetActive(true);
 		Vector3 mapPosition = GameObject.Find("Map").transform.localPosition;
-		Sprite mapSprite = GameObject.Find("Map").GetComponent<Image>().sprite;
+		Sprite mapSprite = mapObject.GetComponent<Image>().sprite;
 		Destroy(mapSprite.texture);
 		Destroy(mapSprite);
 		DestroyImmediate(GameObject.Find("MapScrollView"));
