@@ -99,7 +99,7 @@ public class Game : MonoBehaviour {
 	private	GameObject cageObject;
 	private GameObject mapObject;
 	
-	private	Vector3 shooterPostion;
+	private	Vector3 shooterPosition;
 	private	Vector3	wheelPosition;
 	private	float shooterAngle;
 	
@@ -450,7 +450,7 @@ public class Game : MonoBehaviour {
 		bottomObject.transform.SetParent (gameView.transform, false);
 		bottomObject.transform.localPosition = gamePanel.transform.localPosition + new Vector3(0.0f, -this.G_HEIGHT / 2 - 83 , 0.0f);
 		
-		shooterPostion = new Vector3(0.0f, -this.G_HEIGHT / 2 + 100, 0.0f);
+		shooterPosition = new Vector3(0.0f, -this.G_HEIGHT / 2 + 100, 0.0f);
 		
 		GameObject shooterObject2 = new GameObject("shooterObject2");
 		image	= shooterObject2.AddComponent<Image>();
@@ -458,7 +458,7 @@ public class Game : MonoBehaviour {
 		image.SetNativeSize();
 		
 		shooterObject2.transform.SetParent (gamePanel.transform, false);
-		shooterObject2.transform.localPosition = shooterPostion;
+		shooterObject2.transform.localPosition = shooterPosition;
 		
 		shooterObject = new GameObject("shooterObject");
 		image	= shooterObject.AddComponent<Image>();
@@ -470,7 +470,7 @@ public class Game : MonoBehaviour {
 		rt.pivot = new Vector2(0.5f, 0.35f);
 		
 		shooterObject.transform.SetParent (gamePanel.transform, false);
-		shooterObject.transform.localPosition = shooterPostion;
+		shooterObject.transform.localPosition = shooterPosition;
 		
 		GameObject shooterObject3 = new GameObject("shooterObject3");
 		image	= shooterObject3.AddComponent<Image>();
@@ -478,7 +478,7 @@ public class Game : MonoBehaviour {
 		image.SetNativeSize();
 		
 		shooterObject3.transform.SetParent (gamePanel.transform, false);
-		shooterObject3.transform.localPosition = shooterPostion;
+		shooterObject3.transform.localPosition = shooterPosition;
 		
 		guideObjects = new GameObject[20];
 		for (int i = 0; i < 20; i ++) {
@@ -500,7 +500,7 @@ public class Game : MonoBehaviour {
 		image.SetNativeSize();
 		
 		button.image = image;
-		changeButton.transform.localPosition = shooterPostion + new Vector3(-78.0f, -16.0f, 0.0f);
+		changeButton.transform.localPosition = shooterPosition + new Vector3(-78.0f, -16.0f, 0.0f);
 		changeButton.transform.SetParent(gameView.transform, false);
 		button.onClick.AddListener(onBubbleChange);
 		
@@ -1015,14 +1015,14 @@ public class Game : MonoBehaviour {
 				GameObject newBubbleObject	= GameObject.Find("BubbleReady:" + (i + 1));
 				if (newBubbleObject != null) {
 					newBubbleObject.name = "BubbleReady:" + i;
-					newBubbleObject.transform.localPosition	= (i == 0) ? shooterPostion : shooterPostion + new Vector3((-100 - 50 * i), -30.0f, 0.0f);
+					newBubbleObject.transform.localPosition	= (i == 0) ? shooterPosition : shooterPosition + new Vector3((-100 - 50 * i), -30.0f, 0.0f);
 					newBubbleObject.transform.localScale	= new Vector3(scale, scale, 1);
 				} else {
 					GameObject bubbleObject		= new GameObject("BubbleReady:" + i);
 					Image image					= bubbleObject.AddComponent<Image>();
 					image.sprite				= Resources.Load<Sprite> ("Images/Bubble/bb_" + color);
 					image.SetNativeSize();
-					bubbleObject.transform.localPosition	= (i == 0) ? shooterPostion : shooterPostion + new Vector3((-100 - 50 * i), -30.0f, 0.0f);
+					bubbleObject.transform.localPosition	= (i == 0) ? shooterPosition : shooterPosition + new Vector3((-100 - 50 * i), -30.0f, 0.0f);
 					bubbleObject.transform.localScale	= new Vector3(scale, scale, 1);
 					bubbleObject.transform.SetParent(gamePanel.transform, false);
 					Bubble bubble 				= bubbleObject.AddComponent<Bubble>();
@@ -1808,9 +1808,9 @@ public class Game : MonoBehaviour {
 		GameObject bubbleObject0 = GameObject.Find("BubbleReady:0");
 		GameObject bubbleObject1 = GameObject.Find("BubbleReady:1");
 		bubbleObject0.name = "BubbleReady:1";
-		bubbleObject0.transform.localPosition = this.shooterPostion + new Vector3(-150.0f, -30.0f, 0.0f);
+		bubbleObject0.transform.localPosition = this.shooterPosition + new Vector3(-150.0f, -30.0f, 0.0f);
 		bubbleObject1.name = "BubbleReady:0";
-		bubbleObject1.transform.localPosition = this.shooterPostion;
+		bubbleObject1.transform.localPosition = this.shooterPosition;
 	}
 	
 	private void onBack() {
@@ -2554,7 +2554,7 @@ public class Game : MonoBehaviour {
 			guideObjects[i].GetComponent<Image>().color = new Color(1.0f, 1.0f, 1.0f, 1.0f);
 		}
 		
-		this.onAimming();
+		this.onAiming();
 	}
 	
 	private void onTouchMove(Vector2 touchPos) {
@@ -2588,10 +2588,10 @@ public class Game : MonoBehaviour {
 			guideObjects[i].GetComponent<Image>().color = new Color(1.0f, 1.0f, 1.0f, 1.0f);
 		}
 		
-		this.onAimming();
+		this.onAiming();
 	}
 	
-	private void onAimming() {
+	private void onAiming() {
 		this.shooterObject.transform.localRotation = Quaternion.Euler(0.0f, 0.0f, Mathf.Rad2Deg * (shooterAngle - Mathf.PI / 2));
 	}
 	
