@@ -2434,8 +2434,6 @@ public class Game : MonoBehaviour {
 			return;
 		}
 		
-		float dTime = Time.deltaTime;
-		
 		if (this.isBanner && this.mainView.activeSelf) {
 			return;
 		}
@@ -2560,7 +2558,6 @@ public class Game : MonoBehaviour {
 	private void onTouchMove(Vector2 touchPos) {
 		Vector2 t = Camera.main.ScreenToWorldPoint(touchPos);
         Vector2 t2 = t - new Vector2(this.gamePanel.transform.localPosition.x, this.gamePanel.transform.localPosition.y);
-		Vector2 t4 = Camera.main.ScreenToWorldPoint(new Vector2(touchPosX, touchPosY));
         
 
 		if (!this.isPlaying) {
