@@ -171,10 +171,10 @@ public class Game : MonoBehaviour {
 		}
 		Time.fixedDeltaTime = 0.01f;
 		
-		if ((float) this.S_HEIGHT / (float) this.S_WIDTH > 1.7f) {
+		if ((float) this.S_HEIGHT / this.S_WIDTH > 1.7f) {
 			Camera.main.orthographicSize = 667f;
 			this.isHDScreen = true;
-		} else if ((float) this.S_HEIGHT / (float) this.S_WIDTH > 1.4f) {
+		} else if ((float) this.S_HEIGHT / this.S_WIDTH > 1.4f) {
 			Camera.main.orthographicSize = 562.5f;
 			this.isHDScreen = false;
 		} else {
@@ -309,7 +309,7 @@ public class Game : MonoBehaviour {
 			GameObject.Find("resultTimeLabel").transform.localPosition				= new Vector3(-80.0f, -173.0f, 0);
 			GameObject.Find("resultTimeValueLabel").transform.localPosition			= new Vector3(70.0f, -173.0f, 0);
 			
-			int	result = Mathf.RoundToInt((float) (bubbleCount - currentBubbleCount + 1) / (float) bubbleCount * 100.0f);
+			int	result = Mathf.RoundToInt((float) (bubbleCount - currentBubbleCount + 1) / bubbleCount * 100.0f);
 			if (result < 0) {
 				GameObject.Find("resultClearedValueLabel").GetComponent<Text>().color = Color.red;
 			} else if (result >= 100) {
@@ -389,7 +389,7 @@ public class Game : MonoBehaviour {
 			GameObject.Find("resultStageLabel").GetComponent<Text>().text		= "" + currentStageID;
 			resultView.transform.FindChild("resultNextButton").gameObject.SetActive(false);
 			
-			int	result = Mathf.RoundToInt((float) (bubbleCount - currentBubbleCount + 1) / (float) bubbleCount * 100.0f);
+			int	result = Mathf.RoundToInt((float) (bubbleCount - currentBubbleCount + 1) / bubbleCount * 100.0f);
 			
 			GameObject.Find("resultClearedValueLabel").GetComponent<Text>().text	= GameObject.Find("clearedLabel").GetComponent<Text>().text;
 			GameObject.Find("resultBubblesValueLabel").GetComponent<Text>().text	= GameObject.Find("bubblesLabel").GetComponent<Text>().text;
@@ -1949,9 +1949,9 @@ public class Game : MonoBehaviour {
 	private void setCleared() {
 		int result;
 		if (this.isEnding) {
-			result = Mathf.RoundToInt((float) (bubbleCount - currentBubbleCount + 1) / (float) bubbleCount * 100.0f);
+			result = Mathf.RoundToInt((float) (bubbleCount - currentBubbleCount + 1) / bubbleCount * 100.0f);
 		} else {
-			result = Mathf.RoundToInt((float) (bubbleCount - currentBubbleCount) / (float) bubbleCount * 100.0f);
+			result = Mathf.RoundToInt((float) (bubbleCount - currentBubbleCount) / bubbleCount * 100.0f);
 		}
 		GameObject clearedLabel 		= GameObject.Find("clearedLabel");
 		Text label 						= clearedLabel.GetComponent<Text>();
@@ -2398,7 +2398,7 @@ public class Game : MonoBehaviour {
 	}
 	
 	private void CheckReadyBubble() {
-		int	result = Mathf.RoundToInt((float) (bubbleCount - currentBubbleCount) / (float) bubbleCount * 100.0f);
+		int	result = Mathf.RoundToInt((float) (bubbleCount - currentBubbleCount) / bubbleCount * 100.0f);
 		this.setCleared();
 		this.setBubbles();
 		if (result <= -30) {
